@@ -22,7 +22,7 @@ namespace com.sybeno.DSELib
         private IPEndPoint _Server = new IPEndPoint(IPAddress.Any, 0);
 
 		public delegate void OnReceivedDataHandler(object sender, DataReceivedEventArgs e);
-		public delegate void OnStateChangedHandler(object sender, ServerStateChangeEventArgs e);
+		public delegate void OnStateChangedHandler(object sender, ServerStateChangeEventArgs2 e);
 		public event OnReceivedDataHandler OnRecivedData;
 		public event OnStateChangedHandler OnStateChanged;
 
@@ -124,7 +124,7 @@ namespace com.sybeno.DSELib
                     // reported as a false state, and the finally still schedules another run.
                     if (OnStateChanged != null)
                     {
-                        OnStateChanged(this, new ServerStateChangeEventArgs(false));
+                        OnStateChanged(this, new ServerStateChangeEventArgs2(false));
                     }
                 }
             }
