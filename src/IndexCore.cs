@@ -182,10 +182,10 @@ namespace com.sybeno.DSELib
         public void search_NameAndContent(String keyword)
         {
             Query query1 = parser_NameAndContent.Parse(keyword); //搜索器,开始搜索名称name, 搜索内容content
-            // The wildcard terms catch substrings that the parsed query cannot find; the raw
-            // keyword goes in without lowercasing.
-            WildcardQuery query2 = new WildcardQuery(new Term("name", "*" + keyword + "*"));
-            WildcardQuery query3 = new WildcardQuery(new Term("content", "*" + keyword + "*"));
+            // The wildcard terms catch substrings that the parsed query cannot find; the keyword
+            // is lowercased to match the index, where the analyzer lowers name and content.
+            WildcardQuery query2 = new WildcardQuery(new Term("name", "*" + keyword.ToLower() + "*"));
+            WildcardQuery query3 = new WildcardQuery(new Term("content", "*" + keyword.ToLower() + "*"));
 
             BooleanQuery booleanQuery = new BooleanQuery();
             booleanQuery.Add(query1, BooleanClause.Occur.SHOULD); //用户的要求可以1个也不满足
@@ -239,7 +239,7 @@ namespace com.sybeno.DSELib
         public String search_Content(String keyword)
         {            
             Query query1 = parser_Content.Parse(keyword); //搜索器,开始搜索内容content
-            WildcardQuery query2 = new WildcardQuery(new Term("content", "*" + keyword + "*"));
+            WildcardQuery query2 = new WildcardQuery(new Term("content", "*" + keyword.ToLower() + "*"));
 
             BooleanQuery booleanQuery = new BooleanQuery();
             booleanQuery.Add(query1, BooleanClause.Occur.SHOULD); //用户的要求可以1个也不满足
