@@ -104,8 +104,8 @@ namespace com.sybeno.DSELib
                 }
                 catch (Exception e)
                 {
-                    // Any failure, including the socket being closed by Stop, ends the loop and
-                    // reports the stopped state.
+                    // Any failure, including the abort by Stop, ends the loop and reports the
+                    // stopped state.
                     m_IsRunning = false;
                     if (OnStateChanged != null)
                     {
@@ -125,16 +125,17 @@ namespace com.sybeno.DSELib
             {
                 try
                 {
-                    // Cleared before the socket closes so the loop does not retry. Closing makes
-                    // the blocked Receive throw and leave the loop.
+                    // Cleared first so the loop does not retry. The thread is aborted before the
+                    // socket closes, so the blocked Receive ends with the abort, which leaves the
+                    // loop without rethrowing a socket error on that thread.
                     m_IsRunning = false;
                     if (OnStateChanged != null)
                     {
                         OnStateChanged(this, new ServerStateChangeEventArgs2(m_IsRunning));
                     }
+                    m_DataReceiveProcThread.Abort();
                     m_UdpServer.Shutdown(SocketShutdown.Both);
                     m_UdpServer.Close();
-                    m_DataReceiveProcThread.Abort();
                 }
                 catch (Exception e)
                 {
