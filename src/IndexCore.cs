@@ -170,16 +170,17 @@ namespace com.sybeno.DSELib
             }            
         }
         
-        public void searchToFile(String keyword)
+        public String searchToFile(String keyword)
         { 
-            IndexSearcher searcher = new IndexSearcher(indexDir); //建立查询索引对象,indexDir="d:/index"
             Query query = parser_NameAndContent.Parse(keyword); //搜索器,开始搜索名称name, 搜索内容content
+            IndexSearcher searcher = new IndexSearcher(indexDir); //建立查询索引对象,indexDir="d:/index"
             Hits hits = searcher.Search(query); //搜索,返回搜索结果                       
-            ctl_saveHitsToFile(hits);            
+            String savePath = ctl_saveHitsToFile(hits);            
             searcher.Close(); //关闭搜索
+            return savePath;
         }
 
-        public void search_NameAndContent(String keyword)
+        public String search_NameAndContent(String keyword)
         {
             Query query1 = parser_NameAndContent.Parse(keyword); //搜索器,开始搜索名称name, 搜索内容content
             // The wildcard terms catch substrings that the parsed query cannot find; the keyword
@@ -195,8 +196,9 @@ namespace com.sybeno.DSELib
             IndexSearcher searcher = new IndexSearcher(indexDir); //建立查询索引对象,indexDir="d:/index"
             Hits hits = searcher.Search(booleanQuery); //搜索,返回搜索结果
             //...调用搜索结果处理
-            ctl_saveHitsToFile(hits);
+            String savePath = ctl_saveHitsToFile(hits);
             searcher.Close(); //关闭搜索      
+            return savePath;
         }
 
         public String search_TypeAndContent(String disk, String filetypes, String keyword)

@@ -98,20 +98,18 @@ namespace com.sybeno.DSELib
                     {
                         OnRecivedData(this, new DataReceivedEventArgs2(data));
                     }
-                    // Pauses 100 ms after each datagram, so at most about ten are handled per
-                    // second while others wait in the socket queue.
-                    Thread.Sleep(100);
                 }
                 catch (Exception e)
                 {
                     // Any failure, including the abort by Stop, ends the loop and reports the
-                    // stopped state.
+                    // stopped state. It is only traced, as in Stop, since an exception left on
+                    // this thread would end the process.
                     m_IsRunning = false;
                     if (OnStateChanged != null)
                     {
                         OnStateChanged(this, new ServerStateChangeEventArgs2(false));
                     }
-                    throw e;
+                    Trace.WriteLine(e.Message);
                 }
             }
         }
@@ -173,6 +171,11 @@ namespace com.sybeno.DSELib
                 }
                 catch (Exception e)
                 {
+                    // A socket that failed to bind is closed before the error reaches the caller.
+                    if (m_UdpServer != null)
+                    {
+                        m_UdpServer.Close();
+                    }
                     throw e;
                 }
             }

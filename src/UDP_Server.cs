@@ -1,6 +1,7 @@
 using System;
 using System.Net;
 using System.Net.Sockets;
+using System.Text;
 using System.Threading;
 
 namespace com.sybeno.DSELib
@@ -109,14 +110,13 @@ namespace com.sybeno.DSELib
                     // Blocks until a datagram arrives, returns an array exactly as long as the
                     // payload, and overwrites _Server with the sender's endpoint.
                     data = _UDPClient.Receive(ref _Server);
+                    _BytesReceived = data.Length;
+                    _Message = Encoding.Default.GetString(data);
 
                     if (OnRecivedData != null)
                     {
                         OnRecivedData(this, new DataReceivedEventArgs(data));
                     }
-
-                    //Without this pause, this ends up a super tight loop running between 0 and 15 ms per run
-                    Thread.Sleep(100);
                 }
                 catch (Exception)
                 {

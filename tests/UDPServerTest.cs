@@ -25,6 +25,15 @@ public class UDPServerTest
         return item;
     }
 
+    // A burst must be handled at once, not at about ten datagrams a second.
+    private static void burst(int port, BlockingCollection<byte[]> received)
+    {
+        Stopwatch watch = Stopwatch.StartNew();
+        for (int i = 0; i < 30; i++) send(port, "burst");
+        for (int i = 0; i < 30; i++) take(received);
+        Assert.True(watch.ElapsedMilliseconds < 1500, watch.ElapsedMilliseconds + " ms");
+    }
+
     // Runs Main below as a program of its own: an exception left on the receive thread ends such a
     // program, as it would a user's, while the test host outlives it.
     [Fact]
@@ -45,7 +54,11 @@ public class UDPServerTest
         BlockingCollection<byte[]> received = new BlockingCollection<byte[]>();
         BlockingCollection<bool> states = new BlockingCollection<bool>();
         UDPServer2 server = new UDPServer2(47411, 8);
-        server.OnRecivedData += (sender, e) => received.Add(e.Data);
+        server.OnRecivedData += (sender, e) =>
+        {
+            if (e.Data[0] == '!') throw new InvalidOperationException("handler failed");
+            received.Add(e.Data);
+        };
         server.OnStateChanged += (sender, e) => states.Add(e.Running);
         for (int cycle = 0; cycle < 2; cycle++)
         {
@@ -56,6 +69,7 @@ public class UDPServerTest
             send(47411, "three");
             Assert.Equal(Encoding.ASCII.GetBytes("one\0\0\0\0\0"), take(received));
             Assert.Equal(Encoding.ASCII.GetBytes("three\0\0\0"), take(received));
+            burst(47411, received);
 
             // Stopped while the receive thread waits in Receive again.
             Thread.Sleep(300);
@@ -64,6 +78,14 @@ public class UDPServerTest
             Assert.False(take(states));
             while (states.TryTake(out bool late, 500)) Assert.False(late);
         }
+
+        // A handler's exception stops the server, and the program goes on.
+        server.Start();
+        Assert.True(take(states));
+        send(47411, "!");
+        Assert.False(take(states));
+        Thread.Sleep(300);
+        Assert.False(server.IsRunning);
     }
 
     [Fact]
@@ -82,6 +104,9 @@ public class UDPServerTest
             send(47412, "three");
             Assert.Equal("one", Encoding.ASCII.GetString(take(received)));
             Assert.Equal("three", Encoding.ASCII.GetString(take(received)));
+            burst(47412, received);
+            // Stopped while the receive thread waits in Receive, whose failure reports the state.
+            Thread.Sleep(300);
             server.Stop();
             Assert.False(take(states));
         }
