@@ -263,8 +263,7 @@ namespace com.sybeno.DSELib
             {
                 // A new GUID for each file name keeps separate searches from writing into the same
                 // result file.
-                String savePath = Guid.NewGuid().ToString();                
-                String fpath = outputDir + "\\" + savePath + ".dat";
+                String fpath = outputDir + "\\" + Guid.NewGuid().ToString() + ".dat";
                 // Paths are written in GBK, so anyone reading the file has to decode it the same
                 // way.
                 StreamWriter sw = new StreamWriter(fpath, true, System.Text.Encoding.GetEncoding("GBK"));  
