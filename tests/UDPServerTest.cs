@@ -65,11 +65,11 @@ public class UDPServerTest
             server.Start();
             server.Start();
             Assert.True(take(states));
-            send(47411, "one");
-            send(47411, "three");
+            send(server.Port, "one");
+            send(server.Port, "three");
             Assert.Equal(Encoding.ASCII.GetBytes("one\0\0\0\0\0"), take(received));
             Assert.Equal(Encoding.ASCII.GetBytes("three\0\0\0"), take(received));
-            burst(47411, received);
+            burst(server.Port, received);
 
             // Stopped while the receive thread waits in Receive again.
             Thread.Sleep(300);
@@ -82,7 +82,7 @@ public class UDPServerTest
         // A handler's exception stops the server, and the program goes on.
         server.Start();
         Assert.True(take(states));
-        send(47411, "!");
+        send(server.Port, "!");
         Assert.False(take(states));
         Thread.Sleep(300);
         Assert.False(server.IsRunning);
@@ -100,11 +100,11 @@ public class UDPServerTest
         for (int cycle = 0; cycle < 2; cycle++)
         {
             server.Start();
-            send(47412, "one");
-            send(47412, "three");
+            send(server.ClientPort, "one");
+            send(server.ClientPort, "three");
             Assert.Equal("one", Encoding.ASCII.GetString(take(received)));
             Assert.Equal("three", Encoding.ASCII.GetString(take(received)));
-            burst(47412, received);
+            burst(server.ClientPort, received);
             // Stopped while the receive thread waits in Receive, whose failure reports the state.
             Thread.Sleep(300);
             server.Stop();
